@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using Castle.ActiveRecord;
-using NHibernate.Expression;
+using NHibernate.Criterion;
 
 namespace GridViewExpand.CastleBase
 {

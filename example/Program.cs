@@ -35,8 +35,7 @@ namespace Example
             new SchemaExport(configuration).Create(false, true);
             ActiveRecordStarter.Initialize(configuration);
 
-            using (ISessionFactory factory = configuration.BuildSessionFactory())
-            using (ISession session = factory.OpenSession())
+            using (ISession session = ActiveRecordStarter.OpenSession())
             using (ITransaction transaction = session.BeginTransaction())
             {
                 session.Save(new Book { Title = "Dune", Author = "Herbert", Price = 30 });

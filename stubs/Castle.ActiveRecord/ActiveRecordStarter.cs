@@ -19,7 +19,10 @@ namespace Castle.ActiveRecord
             _sessionFactory = configuration.BuildSessionFactory();
         }
 
-        internal static ISession OpenSession()
+        /// <summary>
+        /// Opens a session from the factory that Initialize built.
+        /// </summary>
+        public static ISession OpenSession()
         {
             return _sessionFactory.OpenSession();
         }

@@ -61,7 +61,7 @@ namespace GridViewExpand.CastleBase
         private bool _isCount = false;
         /// <summary>
         /// When true, CreateQuery builds a count query and ignores ordering and paging;
-        /// CountRecords turns it back off after a successful count.
+        /// CountRecords turns it back off once the count query has run or failed.
         /// </summary>
         public bool IsCount
         {
@@ -231,8 +231,9 @@ namespace GridViewExpand.CastleBase
             int end = hql.ToLower().IndexOf(" distinct");
             // Without DISTINCT the select list is replaced by count(*). With it the DISTINCT
             // expression is kept inside count so duplicates are not counted, e.g. "select distinct
-            // u.Id from User u" becomes "select count(distinct u.Id) from User u".
-            if (end < 0)
+            // u.Id from User u" becomes "select count(distinct u.Id) from User u". A DISTINCT after
+            // the first "from ", as in a subquery, is not the select list's.
+            if (end < 0 || end > begin)
                 return hql = " select count (*) " + removeSelect(removeOrders(hql));
             else
             {

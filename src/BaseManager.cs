@@ -177,13 +177,13 @@ namespace GridViewExpand.CastleBase
                 // be set before the call.
                 cond.IsCount = true;
                 var result = (IList) ExecuteQuery(cond);
+                cond.IsCount = false;
                 if (result == null || result.Count == 0)
                     return 0;
 
                 // The count query returns one scalar row; it is parsed through its string form so
                 // any numeric type works.
                 int rowCount = Int32.Parse(result[0].ToString());
-                cond.IsCount = false;
                 cond.ListCount = rowCount;
                 // With no matches the page index drops to 0, which the PageIndex comment treats as
                 // not yet queried.
@@ -196,8 +196,9 @@ namespace GridViewExpand.CastleBase
             }
             catch
             {
-                // Any failure in counting is reported as 0 rows.
-                return 0;
+                // A failure in counting is passed on, with the flag turned back off.
+                cond.IsCount = false;
+                throw;
             }
         }
 
@@ -222,8 +223,8 @@ namespace GridViewExpand.CastleBase
             }
             catch
             {
-                // Query errors are turned into null, the same result as an empty list.
-                return null;
+                // Query errors are passed on, so null means only that no record matched.
+                throw;
             }
         }
     }

@@ -17,6 +17,8 @@ namespace BackEnd.Tests
             Assert.Equal(" select count (*) from Book b WHERE b.Author = :author ", cond.BuildHqlForCount(cond.getHQL()));
             cond = new BookCond { DistinctAuthors = true };
             Assert.Equal(" select count(distinct b.Author) from Book b ", cond.BuildHqlForCount(cond.getHQL()));
+            Assert.Equal(" select count (*) from Book b where b.Author in (select distinct a.Author from Book a)",
+                cond.BuildHqlForCount("from Book b where b.Author in (select distinct a.Author from Book a)"));
         }
 
         [Theory]

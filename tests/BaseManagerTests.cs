@@ -27,6 +27,25 @@ namespace BackEnd.Tests
             return rows.Cast<object>().Select(row => row.ToString()).ToArray();
         }
 
+        /// <summary>
+        /// A caller's condition with the HQL given as it is.
+        /// </summary>
+        private class HqlCond : BaseCond
+        {
+            private readonly string hql;
+
+            public HqlCond(string hql)
+                : base(typeof(Book))
+            {
+                this.hql = hql;
+            }
+
+            public override string getHQL()
+            {
+                return hql;
+            }
+        }
+
         [Fact]
         public void Load()
         {
@@ -87,6 +106,9 @@ namespace BackEnd.Tests
         {
             Assert.Equal(3, manager.CountRecords(new BookCond { Author = "Austen" }));
             Assert.Equal(3, manager.CountRecords(new BookCond { DistinctAuthors = true }));
+            BaseCond wrong = new HqlCond("from Book b where b.Nothing = 1");
+            Assert.Throws<QueryException>(() => manager.CountRecords(wrong));
+            Assert.False(wrong.IsCount);
         }
 
         [Fact]

@@ -234,13 +234,11 @@ namespace GridViewExpand.CastleBase
             // u.Id from User u" becomes "select count(distinct u.Id) from User u". A DISTINCT after
             // the first "from ", as in a subquery, is not the select list's.
             if (end < 0 || end > begin)
-                return hql = " select count (*) " + removeSelect(removeOrders(hql));
+                return " select count (*) " + removeSelect(removeOrders(hql));
             else
             {
-                string temp = hql.Substring(end - 1, begin - end);
-                hql = " select count(" + hql.Substring(end, begin - end).Trim() + ") " +
-                      removeSelect(removeOrders(hql));
-                return hql;
+                return " select count(" + hql.Substring(end, begin - end).Trim() + ") " +
+                       removeSelect(removeOrders(hql));
 
             }
         }

@@ -146,12 +146,11 @@ namespace GridViewExpand.CastleBase
             IList result = null;
             try
             {
-                // This reduces to running the query unless the page is 1 and the count is 0. The
+                // The query runs unless the page is 1 and the count is 0. The
                 // count runs only on page 1, so ListCount and PageCount are refreshed only there.
                 // Later pages reuse the earlier values. A result of null means page 1 with no
                 // matches.
-                if (!(cond.PageIndex == 1 && 
-                    (cond.PageIndex != 1 || CountRecords(cond) == 0)))
+                if (!(cond.PageIndex == 1 && CountRecords(cond) == 0))
                 {
                     // The cast assumes ExecuteQuery returns an IList for these queries.
                     result = (IList)ExecuteQuery(cond);
